@@ -1,0 +1,127 @@
+using CyreTo.MobileApp.mEBOK.Models;
+using CyreTo.MobileApp.mEBOK.Services;
+using CyreTo.MobileApp.mEBOK.Services.Interfaces;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace CyreTo.MobileApp.mEBOK.Helpers
+{
+    public class ZgloszeniaTimer
+    {
+        private readonly IMobileEBOKServiceClient _MainService;
+
+        private bool _czyIstniejaNoweZgloszenia;
+
+        private bool _czyIstniejaNoweWiadomosci;
+
+        private int _iloscNowychZgloszen;
+
+        private int _iloscNowychWiadomosci;
+
+        public ZgloszeniaTimer()
+        {
+            _czyIstniejaNoweZgloszenia = false;
+            _czyIstniejaNoweWiadomosci = false;
+            _MainService = new MobileEBOKServiceClient(new CustomHttpClient() { Timeout = TimeSpan.FromSeconds(30) });
+        }
+
+        public void Start()
+        {
+            // The timer keeps firing every 20 seconds only while the callback returns true; any
+            // exception stops polling for good.
+            Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(20), TimerCallback);
+        }
+        private bool TimerCallback()
+        {
+            try
+            {
+                // This async void call returns at its first await, so the code below uses the flag
+                // and list from an earlier tick, and errors inside it never reach this catch.
+                ZaladujNoweWiadomosci();
+                if (_czyIstniejaNoweWiadomosci)
+                {
+                    List<string> noweWiadomosci = new List<string>();
+                    // Codes already shown are stored as a semicolon-separated string in
+                    // application properties so they survive between ticks.
+                    if (Application.Current.Properties.ContainsKey("ListaWiadomosci"))
+                    {
+                        string items = (string)Application.Current.Properties["ListaWiadomosci"];
+                        if (!String.IsNullOrEmpty(items))
+                        {
+                            noweWiadomosci = items.Split(';').ToList();
+                        }
+                    }
+                    foreach (var wiadomosc in GlobalExtensions.Instance.NoweWiadomosci)
+                    {
+                        if (wiadomosc.RKODSERII.HasValue)
+                        {
+                            // Messages without that flag are notified on every tick they remain in
+                            // the list; only flagged ones are deduplicated by their code.
+                            if (!wiadomosc.RCZYDLANIEZALOG)
+                            {
+                                DependencyService.Get<INotifier>().Notify(wiadomosc.RKODSERII.Value, wiadomosc.RZAWARTOSC_TEMAT, wiadomosc.RZAWARTOSC_TRESC);
+                            }
+                            else
+                                if (!noweWiadomosci.Contains(wiadomosc.RKODSERII.Value.ToString()))
+                            {
+
+                                DependencyService.Get<INotifier>().Notify(wiadomosc.RKODSERII.Value, wiadomosc.RZAWARTOSC_TEMAT, wiadomosc.RZAWARTOSC_TRESC);
+                                noweWiadomosci.Add(wiadomosc.RKODSERII.Value.ToString());
+                            }
+                        }
+                    }
+                    // The stored list is only written when non-empty, so an empty list never
+                    // clears an older value.
+                    if (noweWiadomosci.Count > 0)
+                    {
+                        Application.Current.Properties["ListaWiadomosci"] = String.Join(";", noweWiadomosci.ToArray());
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+        private async void ZaladujNoweWiadomosci()
+        {
+            var lista = new List<Wiadomosc>();
+            if (GlobalExtensions.Instance.IsLogged)
+            {
+                lista = await _MainService.NoweWiadomosciAsync(GlobalExtensions.Instance.UserName);
+                // Logged-in users get both their own messages and the general ones in one list.
+                lista.AddRange(await _MainService.NoweWiadomosciNiezalogAsync());
+            }
+            else
+            {
+                lista = await _MainService.NoweWiadomosciNiezalogAsync();
+            }
+            _czyIstniejaNoweWiadomosci = lista.Count > 0;
+            if (_czyIstniejaNoweWiadomosci)
+            {
+                foreach (var wiadomosc in GlobalExtensions.Instance.NoweWiadomosci)
+                {
+                    // Messages already held in the global list are dropped by RKODPRZESYLKI, so
+                    // each is added only once.
+                    lista.RemoveAll(p => p.RKODPRZESYLKI == wiadomosc.RKODPRZESYLKI);
+                }
+                _iloscNowychWiadomosci = lista.Count;
+                if (_iloscNowychWiadomosci > 0)
+                {
+                    foreach (var item in lista)
+                    {
+                        GlobalExtensions.Instance.NoweWiadomosci.Add(item);
+                    }
+                    _czyIstniejaNoweWiadomosci = true;
+                }
+                else
+                {
+                    _czyIstniejaNoweWiadomosci = false;
+                }
+            }
+        }
+    }
+}

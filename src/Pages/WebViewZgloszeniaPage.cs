@@ -1,0 +1,105 @@
+using CyreTo.MobileApp.mEBOK.Helpers;
+using CyreTo.MobileApp.mEBOK.Models;
+using CyreTo.MobileApp.mEBOK.ViewModels;
+using System;
+using Xamarin.Forms;
+
+namespace CyreTo.MobileApp.mEBOK.Pages
+{
+    public class WebViewZgloszeniaPage : ContentPage
+    {
+        private WebViewZgloszeniaViewModel _viewModel;
+        private WebView _webView=new WebView();
+        private ActivityIndicator _activityIndicator =new ActivityIndicator();
+        public WebViewZgloszeniaPage(Strona aStrona,HtmlHelper aHtmlHelper)
+        {
+           
+
+            _viewModel = new WebViewZgloszeniaViewModel(Navigation,aHtmlHelper);
+
+            // Bind our Page to our ViewModel.
+            BindingContext = _viewModel;
+
+            _viewModel.Url = aStrona.RUrl;
+
+            var relativeLayout = new StackLayout()
+            {
+            };
+
+            var relLayout = new RelativeLayout();
+
+            relLayout.Children.Add(relativeLayout,
+                Constraint.Constant(0),
+                Constraint.Constant(0),
+                Constraint.RelativeToParent((parent) => { return parent.Width; }),
+                Constraint.RelativeToParent((parent) => { return parent.Height; })
+                );
+
+
+            _webView = new WebView
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+
+            // The Source, Title and IsAIVisible paths are resolved by name against the
+            // BindingContext set above.
+            _webView.SetBinding(WebView.SourceProperty, (WebViewProxyViewModel vm) => vm.Source);
+            this.SetBinding(Page.TitleProperty, (WebViewProxyViewModel vm) => vm.Title);
+
+         
+            relLayout.Children.Add(_webView,
+                Constraint.Constant(0),
+                Constraint.Constant(0),
+                Constraint.RelativeToParent((parent) => { return parent.Width; }),
+                Constraint.RelativeToParent((parent) => { return parent.Height; })
+                );
+
+            _activityIndicator = new ActivityIndicator
+            {
+                IsRunning = true,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.CenterAndExpand
+            };
+
+            _activityIndicator.SetBinding(IsVisibleProperty, (WebViewProxyViewModel vm) => vm.IsAIVisible);
+
+            // The indicator is a 32x32 square centred on the layout. For example, a 360x640 layout
+            // gives an origin of (164, 304). The lambda is evaluated again on each layout pass, so
+            // the indicator stays centred after a resize.
+            relLayout.Children.Add(_activityIndicator,
+                 () => new Rectangle((((relLayout.Width / 2) - (16))),(((relLayout.Height / 2) - (16))), 32,32));
+
+
+
+
+            Content = relLayout;
+        }
+
+        protected async override void OnAppearing()
+        {
+
+            base.OnAppearing();
+
+            // Each question is awaited before the next one is shown. Answering "Nie" leaves the
+            // flag unchanged, because it is never set to false here.
+            bool result = await DisplayAlert("", "Czy dołączyć dane lokalizacyjne do zgłoszenia?", "Tak", "Nie");
+
+            if (result == true)
+                _viewModel.AddLocation = true;
+
+            result = await DisplayAlert("", "Czy dołączyć zdjęcie do zgłoszenia?", "Tak", "Nie");
+
+            if (result == true)
+                _viewModel.AddPhoto = true;
+
+            // This runs only after both answers, so AddLocation and AddPhoto are set before the
+            // source is loaded. OnAppearing runs every time the page appears, so the questions and
+            // the load repeat.
+            _viewModel.WczytajZrodlo.Execute(null);
+        }
+
+
+
+    }
+}

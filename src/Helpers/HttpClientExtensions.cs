@@ -30,9 +30,6 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
             client.SentBytes = 0;
             var request = new HttpRequestMessage(new HttpMethod("GET"), url);
             client.SentBytes = request.ToString().Length * 2;
-            // Timeout can only be changed before the client's first request is sent, so on an
-            // already used client this line throws.
-            client.Timeout = TimeSpan.FromSeconds(30);
             var respons = await client.SendAsync(request);
             string response = await respons.Content.ReadAsStringAsync();
             client.ReceivedBytes = response.Length * 2;
@@ -43,9 +40,7 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
             client.SentBytes = 0;
             var request = new HttpRequestMessage(new HttpMethod("GET"), url);
             client.SentBytes = request.ToString().Length * 2;
-            // Result blocks the calling thread until headers arrive; on a UI thread with a
-            // captured context this can hang.
-            var response = await client.SendAsync(request).Result.Content.ReadAsStringAsync();
+            var response = await (await client.SendAsync(request)).Content.ReadAsStringAsync();
             client.ReceivedBytes = response.Length * 2;
             return response;
         }
@@ -60,10 +55,7 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
             string content = JsonConvert.SerializeObject(instance, settings);
             request.Content = new StringContent(content, Encoding.UTF8, "application/json");
             client.SentBytes = request.ToString().Length * 2;
-            // This adds the length of the content object's ToString, which is its type name rather
-            // than the JSON body.
-            client.SentBytes += request.Content.ToString().Length * 2;
-            client.Timeout = TimeSpan.FromSeconds(30);
+            client.SentBytes += content.Length * 2;
             // The request message is only used to carry the URI and content; its headers are not
             // sent.
             var respons = await client.PostAsync(request.RequestUri, request.Content);

@@ -2,7 +2,6 @@ using System;
 using CyreTo.MobileApp.mEBOK.Helpers;
 using CyreTo.MobileApp.mEBOK.Models;
 using CyreTo.MobileApp.mEBOK.Services;
-using CyreTo.MobileApp.mEBOK.Utils;
 using CyreTo.MobileApp.mEBOK.ViewModels;
 using Xamarin.Forms;
 

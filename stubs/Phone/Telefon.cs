@@ -129,6 +129,8 @@ namespace CyreTo.MobileApp.mEBOK.Stubs.Phone
                 UstawTimer(aTimer.Interwal, aTimer.Callback);
         }
 
+        public int OczekujaceTimery => NaGlownym(() => _timery.Count);
+
         /// <summary>Fires every timer that is waiting now, as if its interval had passed.</summary>
         public void Tyknij()
         {

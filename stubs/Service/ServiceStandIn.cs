@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json;
 
 namespace CyreTo.MobileApp.mEBOK.Stubs.Service
@@ -29,8 +30,22 @@ namespace CyreTo.MobileApp.mEBOK.Stubs.Service
         readonly Dictionary<string, Konto> _sesje = new Dictionary<string, Konto>();
         WebApplication _app;
 
-        public Baza Baza { get; } = JsonConvert.DeserializeObject<Baza>(
-            File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+        public ServiceStandIn()
+        {
+            Wczytaj();
+        }
+
+        public Baza Baza { get; private set; }
+
+        /// <summary>Loads data.json afresh and ends every portal session.</summary>
+        public void Wczytaj()
+        {
+            lock (_sesje)
+            {
+                Baza = JsonConvert.DeserializeObject<Baza>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+                _sesje.Clear();
+            }
+        }
 
         /// <summary>Starts listening on 127.0.0.1 at aPort (0: any free port) and gives the port.</summary>
         public int Start(int aPort)
@@ -44,6 +59,9 @@ namespace CyreTo.MobileApp.mEBOK.Stubs.Service
                 .Features.Get<IServerAddressesFeature>().Addresses.First();
             return new Uri(lAdres).Port;
         }
+
+        /// <summary>Ends when the stand-in stops, or its process is asked to end (Ctrl+C, SIGTERM).</summary>
+        public Task CzekajNaKoniecAsync() => _app.WaitForShutdownAsync();
 
         public void Stop()
         {
@@ -65,7 +83,7 @@ namespace CyreTo.MobileApp.mEBOK.Stubs.Service
             var lZadanie = aContext.Request;
             var lFormularz = lZadanie.HasFormContentType ? await lZadanie.ReadFormAsync() : null;
             Odpowiedz lOdpowiedz;
-            lock (Baza)
+            lock (_sesje)
             {
                 var lSciezka = lZadanie.Path.Value;
                 if (lSciezka.StartsWith(SciezkaSerwisu) && lZadanie.Method == "GET")

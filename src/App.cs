@@ -32,15 +32,13 @@ namespace CyreTo.MobileApp.mEBOK
             // timer and saved credentials.
             if (!GlobalExtensions.Instance.Initialized)
             {
-                // The timer starts before the report and message lists are assigned, so an early
-                // tick may still see the previous lists.
-                _zgloszeniaTimer.Start();
                 GlobalExtensions.Instance.Initialized = true;
                 GlobalExtensions.Instance.LastLoginDate = null;
                 GlobalExtensions.Instance.UserName = String.Empty;
                 GlobalExtensions.Instance.Password = String.Empty;
                 GlobalExtensions.Instance.NoweZgloszenia = new List<Zgloszenie>();
                 GlobalExtensions.Instance.NoweWiadomosci = new List<Wiadomosc>();
+                _zgloszeniaTimer.Start();
             }
         }
 

@@ -4,6 +4,7 @@ using CyreTo.MobileApp.mEBOK.Services.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace CyreTo.MobileApp.mEBOK.Helpers
@@ -29,17 +30,15 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
 
         public void Start()
         {
-            // The timer keeps firing every 20 seconds only while the callback returns true; any
-            // exception stops polling for good.
-            Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(20), TimerCallback);
+            // Each tick sets up the next one 20 seconds later once it has succeeded; any exception
+            // stops polling for good.
+            Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(20), () => { TimerCallback(); return false; });
         }
-        private bool TimerCallback()
+        private async void TimerCallback()
         {
             try
             {
-                // This async void call returns at its first await, so the code below uses the flag
-                // and list from an earlier tick, and errors inside it never reach this catch.
-                ZaladujNoweWiadomosci();
+                await ZaladujNoweWiadomosci();
                 if (_czyIstniejaNoweWiadomosci)
                 {
                     List<string> noweWiadomosci = new List<string>();
@@ -82,11 +81,11 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
             }
             catch (Exception)
             {
-                return false;
+                return;
             }
-            return true;
+            Start();
         }
-        private async void ZaladujNoweWiadomosci()
+        private async Task ZaladujNoweWiadomosci()
         {
             var lista = new List<Wiadomosc>();
             if (GlobalExtensions.Instance.IsLogged)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 
@@ -9,9 +10,8 @@ namespace CyreTo.MobileApp.mEBOK.Models
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         /// <summary>
-        /// Six decimals, in the current culture's format, so the decimal separator may be a comma
-        /// next to the comma delimiter.
+        /// Six decimals, in the invariant culture's format, so the decimal separator is a point.
         /// </summary>
-        public string Coordinates { get { return String.Format("{0:f6},{1:f6}", Latitude, Longitude); } }
+        public string Coordinates { get { return String.Format(CultureInfo.InvariantCulture, "{0:f6},{1:f6}", Latitude, Longitude); } }
     }
 }

@@ -19,6 +19,7 @@ namespace CyreTo.MobileApp.mEBOK.Pages
         private WebView _webView;
         private ActivityIndicator _activityIndicator;
         private bool _wybierzLokal;
+        private Strona _strona;
 
         public WebViewProxyPage(Strona aStrona, HtmlHelper aHtmlHelper, bool aWybierzLokal)
         {
@@ -30,8 +31,9 @@ namespace CyreTo.MobileApp.mEBOK.Pages
             // inside the page constructor.
             _viewModel = new WebViewProxyViewModel(Navigation, aHtmlHelper);
             this.BindingContext = _viewModel;
-            // The address must be set before OnAppearing, which may append "&Id=..." to it; this
+            // The address must be set before OnAppearing, which may build "&Id=..." onto it; this
             // assumes RUrl already has a query string.
+            _strona = aStrona;
             _viewModel.Url = aStrona.RUrl;
 
             StackLayout sl = new StackLayout();
@@ -99,9 +101,7 @@ namespace CyreTo.MobileApp.mEBOK.Pages
                 int? lIdKartyLokalu = await PobierzIdKartyLokalu();
                 if (lIdKartyLokalu.HasValue)
                 {
-                    // The id is appended on each appearance, so after two appearances the address
-                    // carries two Id parameters.
-                    _viewModel.Url += String.Format("&Id={0}", lIdKartyLokalu);
+                    _viewModel.Url = _strona.RUrl + String.Format("&Id={0}", lIdKartyLokalu);
                     _viewModel.WczytajZrodlo.Execute(null);
                 }
                 else

@@ -81,17 +81,14 @@ namespace CyreTo.MobileApp.mEBOK.Pages
 
             base.OnAppearing();
 
-            // Each question is awaited before the next one is shown. Answering "Nie" leaves the
-            // flag unchanged, because it is never set to false here.
+            // Each question is awaited before the next one is shown.
             bool result = await DisplayAlert("", "Czy dołączyć dane lokalizacyjne do zgłoszenia?", "Tak", "Nie");
 
-            if (result == true)
-                _viewModel.AddLocation = true;
+            _viewModel.AddLocation = result;
 
             result = await DisplayAlert("", "Czy dołączyć zdjęcie do zgłoszenia?", "Tak", "Nie");
 
-            if (result == true)
-                _viewModel.AddPhoto = true;
+            _viewModel.AddPhoto = result;
 
             // This runs only after both answers, so AddLocation and AddPhoto are set before the
             // source is loaded. OnAppearing runs every time the page appears, so the questions and

@@ -46,6 +46,7 @@ namespace CyreTo.MobileApp.mEBOK.Tests
             Wykonaj("enter 1 jan", "enter 2 Tajne123", "tap Zatwierdź");
             CzekajNa("Wymiana wodomierzy");
             Assert.Equal(("JAN", "Tajne123", true), Na(() => (GlobalExtensions.Instance.UserName, GlobalExtensions.Instance.Password, GlobalExtensions.Instance.IsLogged)));
+            Assert.DoesNotContain("Tajne123", Na(() => Application.Current.Properties.Values.Select(p => p?.ToString()).ToList()));
             Assert.Equal(new[] { typeof(WebViewMenuPage), typeof(WebViewStaticPage) }, Na(() => Nawigacja.Navigation.NavigationStack.Select(p => p.GetType()).ToArray()));
             Assert.Equal("Ogłoszenia zarządu", Gora.Title);
         }

@@ -40,13 +40,16 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
 			}
 		}
 
+		// Kept in memory only, so the password never lands in the persisted properties.
+		private string password;
+
 		public string Password
 		{
 			get
 			{
-				if (Application.Current.Properties["Password"] != null)
+				if (password != null)
 				{
-					return Application.Current.Properties["Password"].ToString();
+					return password;
 				}
 				else
 				{
@@ -55,7 +58,7 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
 			}
 			set
 			{
-				Application.Current.Properties["Password"] = value;
+				password = value;
 			}
 		}
 		public string PhoneNumber 

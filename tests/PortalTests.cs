@@ -25,12 +25,15 @@ namespace CyreTo.MobileApp.mEBOK.Tests
         }
 
         [Fact]
-        public void PortalPage_SessionGone_HtmlHelperLogsInAgain()
+        public async Task PortalPage_SessionGone_HtmlHelperLogsInAgain()
         {
             Zaloguj("jan", "Tajne123");
             Srodowisko.Serwis.Wczytaj();
             Wykonaj("open ?ActionName=ListaZgloszenPartial");
             CzekajNa("Z/2026/1 Awaria: Cieknie kran w łazience (W realizacji)");
+            // A helper that has not logged in yet, as a new App in the same process has.
+            var lWidok = await new HtmlHelper().GetViewSource("jan", "Tajne123", Portal + "Account/LogOn", Portal + "Mobile?ActionName=ListaZgloszenPartial");
+            Assert.Contains("Z/2026/1 Awaria", lWidok.Html);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
 	{
 		#region Fields
 
-		private CookieContainer _cookieContainer;
+		private CookieContainer _cookieContainer = new CookieContainer();
 		private HttpClient _httpClient;
 		private HttpClientHandler _handler;
 

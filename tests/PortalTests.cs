@@ -22,6 +22,9 @@ namespace CyreTo.MobileApp.mEBOK.Tests
             Assert.DoesNotContain("[choose]", Nowe);
             Wykonaj("open Mobile?ActionName=PoprawDaneKonta");
             CzekajNa("E-mail: jan.kowalski@example.org");
+
+            PojawBezSerwisu(lStrona);
+            Assert.False(Na(() => ((WebViewProxyViewModel)lStrona.BindingContext).IsAIVisible));
         }
 
         [Fact]

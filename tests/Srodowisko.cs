@@ -90,6 +90,26 @@ namespace CyreTo.MobileApp.mEBOK.Tests
 
         protected int Ile(string aTekst) => Nowe.Split(aTekst).Length - 1;
 
+        /// <summary>
+        /// aStrona appears again, as after the app resumes, while the service is down; aOdpowiedzi
+        /// answer its dialogs. The load fails without ending the app.
+        /// </summary>
+        protected void PojawBezSerwisu(Page aStrona, params string[] aOdpowiedzi)
+        {
+            Srodowisko.Serwis.Stop();
+            try
+            {
+                Na(() => { aStrona.SendDisappearing(); aStrona.SendAppearing(); return 0; });
+                Wykonaj(aOdpowiedzi);
+                Thread.Sleep(1000);
+                Assert.DoesNotContain("[crash]", Nowe);
+            }
+            finally
+            {
+                Srodowisko.Serwis.Start(Srodowisko.Port);
+            }
+        }
+
         protected void Zaloguj(string aUzytkownik, string aHaslo)
         {
             Wykonaj("open ?ActionName=Logowanie");

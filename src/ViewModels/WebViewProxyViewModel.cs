@@ -156,15 +156,25 @@ namespace CyreTo.MobileApp.mEBOK.ViewModels
                 return _wczytajZrodlo ??
                     (_wczytajZrodlo = new Xamarin.Forms.Command(async () => 
                         {
-                            await WczytajZrodloAsync();
+                            try
+                            {
+                                await WczytajZrodloAsync();
+                            }
+                            catch (System.Exception)
+                            {
+                                // Nothing awaits the command, so a failed load ends here and hides
+                                // the indicator.
+                                IsAIVisible = false;
+                            }
                         }));
             }
         }
 
         public async Task WczytajZrodloAsync()
         {
-            // The indicator stays on for the whole load and is hidden only after Source is set.
-            // That way the spinner covers the gap until the new page is in place.
+            // The indicator stays on for the whole load and is hidden only after Source is set (or
+            // by the command when the load fails). That way the spinner covers the gap until the
+            // new page is in place.
             IsAIVisible = true;
             // The login record supplies RUrl. RUrl is passed to the helper together with the
             // stored user name, the password and the requested Url to build the view source.

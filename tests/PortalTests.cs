@@ -123,6 +123,11 @@ namespace CyreTo.MobileApp.mEBOK.Tests
                 Czekaj(() => Srodowisko.Serwis.Baza.Zgloszenia.Count == 4, "the second report");
                 var lModel = (WebViewZgloszeniaViewModel)lStrona.BindingContext;
                 Assert.Equal((false, false), Na(() => (lModel.AddLocation, lModel.AddPhoto)));
+                lZgloszenie = Srodowisko.Serwis.Baza.Zgloszenia.Last();
+                Assert.Equal(("", 0), (lZgloszenie.RLOKALIZACJA, lZgloszenie.RZDJECIE.Length));
+
+                PojawBezSerwisu(lStrona, "Nie", "Nie");
+                Assert.False(Na(() => lModel.IsAIVisible));
             }
             finally
             {

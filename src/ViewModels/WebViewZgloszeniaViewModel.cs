@@ -158,7 +158,19 @@ namespace CyreTo.MobileApp.mEBOK.ViewModels
 			{
 				// Created once on first read and reused afterwards.
 				return _wczytajZrodlo
-					?? (_wczytajZrodlo = new Command(async () => await WczytajZrodloAsync()));
+					?? (_wczytajZrodlo = new Command(async () =>
+					{
+						try
+						{
+							await WczytajZrodloAsync();
+						}
+						catch (Exception)
+						{
+							// Nothing awaits the command, so a failed load ends here and hides the
+							// indicator.
+							IsAIVisible = false;
+						}
+					}));
 			}
 		}
 
@@ -175,15 +187,24 @@ namespace CyreTo.MobileApp.mEBOK.ViewModels
 			
 
 			// Location and photo must be gathered before the form is built, because the form reads
-			// Location and PhotoBitmapString.
+			// Location and PhotoBitmapString. What an earlier load gathered is dropped when it is
+			// not wanted this time.
 			if (AddLocation)
 			{
 				await RefreshLocation();
+			}
+			else
+			{
+				Location = String.Empty;
 			}
 
 			if (AddPhoto)
 			{
 				await SelectPicture();
+			}
+			else
+			{
+				PhotoBitmap = null;
 			}
 
 			var lUser = await _MainService.DaneUzytkownikaAsync(GlobalExtensions.Instance.UserName);
@@ -259,7 +280,10 @@ namespace CyreTo.MobileApp.mEBOK.ViewModels
 				// A cancelled pick leaves any earlier PhotoBitmap in place.
 				if (mediaFile != null && mediaFile.Source != null)
 				{
-					PhotoBitmap = _bytesExtensions.ReadToEnd(mediaFile.Source);
+					using (var lSource = mediaFile.Source)
+					{
+						PhotoBitmap = _bytesExtensions.ReadToEnd(lSource);
+					}
 				}
 			}
 			catch (Exception)

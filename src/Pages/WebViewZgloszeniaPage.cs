@@ -44,8 +44,8 @@ namespace CyreTo.MobileApp.mEBOK.Pages
 
             // The Source, Title and IsAIVisible paths are resolved by name against the
             // BindingContext set above.
-            _webView.SetBinding(WebView.SourceProperty, (WebViewProxyViewModel vm) => vm.Source);
-            this.SetBinding(Page.TitleProperty, (WebViewProxyViewModel vm) => vm.Title);
+            _webView.SetBinding(WebView.SourceProperty, (WebViewZgloszeniaViewModel vm) => vm.Source);
+            this.SetBinding(Page.TitleProperty, (WebViewZgloszeniaViewModel vm) => vm.Title);
 
          
             relLayout.Children.Add(_webView,
@@ -62,7 +62,7 @@ namespace CyreTo.MobileApp.mEBOK.Pages
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
 
-            _activityIndicator.SetBinding(IsVisibleProperty, (WebViewProxyViewModel vm) => vm.IsAIVisible);
+            _activityIndicator.SetBinding(IsVisibleProperty, (WebViewZgloszeniaViewModel vm) => vm.IsAIVisible);
 
             // The indicator is a 32x32 square centred on the layout. For example, a 360x640 layout
             // gives an origin of (164, 304). The lambda is evaluated again on each layout pass, so

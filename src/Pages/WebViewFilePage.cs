@@ -18,15 +18,15 @@ namespace CyreTo.MobileApp.mEBOK.Pages
             BindingContext = _viewModel;
 
 
-            var relativeLayout = new StackLayout()
+            var stackLayout = new StackLayout()
             {
             };
 
-            var relLayout = new RelativeLayout();
+            var relativeLayout = new RelativeLayout();
 
             // The empty StackLayout is added first, so it sits beneath the web view. Both children
             // are sized to the parent's full width and height.
-            relLayout.Children.Add(relativeLayout,
+            relativeLayout.Children.Add(stackLayout,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
                 Constraint.RelativeToParent((parent) => { return parent.Width; }),
@@ -45,14 +45,14 @@ namespace CyreTo.MobileApp.mEBOK.Pages
 
             // Added after the stack layout, so it is drawn on top. Its size follows the parent's
             // width and height on each layout pass.
-            relLayout.Children.Add(webView,
+            relativeLayout.Children.Add(webView,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
                 Constraint.RelativeToParent((parent) => { return parent.Width; }),
                 Constraint.RelativeToParent((parent) => { return parent.Height; })
                 );
 
-            Content = relLayout;
+            Content = relativeLayout;
         }
 
     }

@@ -22,13 +22,13 @@ namespace CyreTo.MobileApp.mEBOK.Pages
 
             _viewModel.Url = aStrona.RUrl;
 
-            var relativeLayout = new StackLayout()
+            var stackLayout = new StackLayout()
             {
             };
 
-            var relLayout = new RelativeLayout();
+            var relativeLayout = new RelativeLayout();
 
-            relLayout.Children.Add(relativeLayout,
+            relativeLayout.Children.Add(stackLayout,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
                 Constraint.RelativeToParent((parent) => { return parent.Width; }),
@@ -48,7 +48,7 @@ namespace CyreTo.MobileApp.mEBOK.Pages
             this.SetBinding(Page.TitleProperty, (WebViewZgloszeniaViewModel vm) => vm.Title);
 
          
-            relLayout.Children.Add(_webView,
+            relativeLayout.Children.Add(_webView,
                 Constraint.Constant(0),
                 Constraint.Constant(0),
                 Constraint.RelativeToParent((parent) => { return parent.Width; }),
@@ -67,13 +67,13 @@ namespace CyreTo.MobileApp.mEBOK.Pages
             // The indicator is a 32x32 square centred on the layout. For example, a 360x640 layout
             // gives an origin of (164, 304). The lambda is evaluated again on each layout pass, so
             // the indicator stays centred after a resize.
-            relLayout.Children.Add(_activityIndicator,
-                 () => new Rectangle((((relLayout.Width / 2) - (16))),(((relLayout.Height / 2) - (16))), 32,32));
+            relativeLayout.Children.Add(_activityIndicator,
+                 () => new Rectangle(((relativeLayout.Width / 2) - 16), ((relativeLayout.Height / 2) - 16), 32, 32));
 
 
 
 
-            Content = relLayout;
+            Content = relativeLayout;
         }
 
         protected async override void OnAppearing()

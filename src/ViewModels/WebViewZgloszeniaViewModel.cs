@@ -218,18 +218,18 @@ namespace CyreTo.MobileApp.mEBOK.ViewModels
 			using (MultipartFormDataContent formData = new MultipartFormDataContent())
 			{
 				// All four fields are always sent; missing data goes as an empty string.
-				var netStream = new[] {
+				var lPola = new[] {
 										new KeyValuePair<string, string>("photo", PhotoBitmapString),
 										new KeyValuePair<string, string>("location", Location),
 										new KeyValuePair<string, string>("phoneNumber", GlobalExtensions.Instance.PhoneNumber),
 										new KeyValuePair<string, string>("fullUserName", lUserFullName)
 									  };
 
-				foreach (KeyValuePair<string, string> KEY in netStream)
+				foreach (KeyValuePair<string, string> lPole in lPola)
 				{
 					// The quotes become part of the Content-Disposition name, so each field name
 					// is sent quoted.
-					formData.Add(new StringContent(KEY.Value), $"\"{KEY.Key}\"");
+					formData.Add(new StringContent(lPole.Value), $"\"{lPole.Key}\"");
 				}
 				
 				HtmlWebViewSource lSource = await _htmlHelper.GetViewSource(GlobalExtensions.Instance.UserName, GlobalExtensions.Instance.Password, lURI, Url, formData);

@@ -48,9 +48,7 @@ namespace CyreTo.MobileApp.mEBOK.Services
             var lURI = "Logowanie";
             var lEndPoint = string.Format(lSHMobileAppServiceURL + lURI);
 
-            var lMenu = await this._HttpClient.GetAsync<Strona>(lEndPoint);
-
-            return lMenu;
+            return await this._HttpClient.GetAsync<Strona>(lEndPoint);
         }
 
         public async Task<Strona> PobierzStroneAsync(string actionName)
@@ -60,9 +58,7 @@ namespace CyreTo.MobileApp.mEBOK.Services
 
             try
             {
-                var lMenu = await this._HttpClient.GetAsync<Strona>(lEndPoint);
-
-                return lMenu;
+                return await this._HttpClient.GetAsync<Strona>(lEndPoint);
             }
             catch (Exception)
             {

@@ -172,14 +172,14 @@ namespace CyreTo.MobileApp.mEBOK.Pages
 
             layout.Children.Add(_passLocation);
 
-            var signInButton = new Button
+            var submitButton = new Button
             {
                 Text = "Zatwierdź",
                 TextColor = Color.White,
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
-            signInButton.Clicked += OnButtonLoginClicked;
-            layout.Children.Add(signInButton);
+            submitButton.Clicked += OnButtonSubmitClicked;
+            layout.Children.Add(submitButton);
             
 
             // The indicator keeps running but starts hidden, so only its visibility needs changing
@@ -224,7 +224,7 @@ namespace CyreTo.MobileApp.mEBOK.Pages
         /// This is async void because it is an event handler signature. An exception thrown after
         /// the await cannot be caught by the caller.
         /// </summary>
-        async void OnButtonLoginClicked(object sender, EventArgs e)
+        async void OnButtonSubmitClicked(object sender, EventArgs e)
         {
             await Validate();
         }

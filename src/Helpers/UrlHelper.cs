@@ -21,8 +21,8 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
                 // Adding one skips the separator after the marker, e.g. "=" in "ActionName=Foo",
                 // so the value starts at "Foo".
                 var len = aUrl.IndexOf(DajPlikActionNameStr) + DajPlikActionNameStr.Length + 1;
-                var aParamUrl = aUrl.Substring(len);
-                if (aParamUrl.Contains("&"))
+                var paramUrl = aUrl.Substring(len);
+                if (paramUrl.Contains("&"))
                 {
                     // Searching from len cuts at the first "&" after the value, so an earlier "&"
                     // in the link is ignored.
@@ -34,8 +34,8 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
             if (aUrl.Contains(ActionNameStr))
             {
                 var len = aUrl.IndexOf(ActionNameStr) + ActionNameStr.Length + 1;
-                var aParamUrl = aUrl.Substring(len);
-                if (aParamUrl.Contains("&"))
+                var paramUrl = aUrl.Substring(len);
+                if (paramUrl.Contains("&"))
                 {
                     aUrl = aUrl.Remove(aUrl.IndexOf("&", len));
                 }
@@ -53,8 +53,8 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
             if (aUrl.Contains(CallNumberStr))
             {
                 var len = aUrl.IndexOf(CallNumberStr) + CallNumberStr.Length;
-                var aParamUrl = aUrl.Substring(len);
-                if (aParamUrl.Contains("&"))
+                var paramUrl = aUrl.Substring(len);
+                if (paramUrl.Contains("&"))
                 {
                     aUrl = aUrl.Remove(aUrl.IndexOf("&", len));
                 }

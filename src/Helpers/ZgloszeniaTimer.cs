@@ -41,7 +41,7 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
                 await ZaladujNoweWiadomosci();
                 if (_czyIstniejaNoweWiadomosci)
                 {
-                    List<string> noweWiadomosci = new List<string>();
+                    List<string> pokazaneWiadomosci = new List<string>();
                     // Codes already shown are stored as a semicolon-separated string in
                     // application properties so they survive between ticks.
                     if (Application.Current.Properties.ContainsKey("ListaWiadomosci"))
@@ -49,7 +49,7 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
                         string items = (string)Application.Current.Properties["ListaWiadomosci"];
                         if (!String.IsNullOrEmpty(items))
                         {
-                            noweWiadomosci = items.Split(';').ToList();
+                            pokazaneWiadomosci = items.Split(';').ToList();
                         }
                     }
                     foreach (var wiadomosc in GlobalExtensions.Instance.NoweWiadomosci)
@@ -63,19 +63,19 @@ namespace CyreTo.MobileApp.mEBOK.Helpers
                                 DependencyService.Get<INotifier>().Notify(wiadomosc.RKODSERII.Value, wiadomosc.RZAWARTOSC_TEMAT, wiadomosc.RZAWARTOSC_TRESC);
                             }
                             else
-                                if (!noweWiadomosci.Contains(wiadomosc.RKODSERII.Value.ToString()))
+                                if (!pokazaneWiadomosci.Contains(wiadomosc.RKODSERII.Value.ToString()))
                             {
 
                                 DependencyService.Get<INotifier>().Notify(wiadomosc.RKODSERII.Value, wiadomosc.RZAWARTOSC_TEMAT, wiadomosc.RZAWARTOSC_TRESC);
-                                noweWiadomosci.Add(wiadomosc.RKODSERII.Value.ToString());
+                                pokazaneWiadomosci.Add(wiadomosc.RKODSERII.Value.ToString());
                             }
                         }
                     }
                     // The stored list is only written when non-empty, so an empty list never
                     // clears an older value.
-                    if (noweWiadomosci.Count > 0)
+                    if (pokazaneWiadomosci.Count > 0)
                     {
-                        Application.Current.Properties["ListaWiadomosci"] = String.Join(";", noweWiadomosci.ToArray());
+                        Application.Current.Properties["ListaWiadomosci"] = String.Join(";", pokazaneWiadomosci.ToArray());
                     }
                 }
             }
